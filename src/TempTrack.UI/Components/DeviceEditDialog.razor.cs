@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
 using TempTrack.ApiContracts.DTOs;
 using TempTrack.UI.Services;
-using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace TempTrack.UI.Components
 {

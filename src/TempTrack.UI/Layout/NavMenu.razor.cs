@@ -1,7 +1,8 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using Color = Microsoft.FluentUI.AspNetCore.Components.Color;
 
 namespace TempTrack.UI.Layout;
 

@@ -25,12 +25,6 @@ namespace TempTrack.UI.Pages
     using Blazored.FluentValidation;
     using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular;
     using Microsoft.FluentUI.AspNetCore.Components.Icons.Light;
-    using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
-    using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size12;
-    using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
-    using Microsoft.FluentUI.AspNetCore.Components.Icons.Light.Size20;
-    using Microsoft.FluentUI.AspNetCore.Components.Icons.Light.Size12;
-    using Microsoft.FluentUI.AspNetCore.Components.Icons.Light.Size24;
     using Microsoft.AspNetCore.Authorization;
     using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
     using System.Collections;

@@ -57,6 +57,9 @@ public class ForgottenPasswordPage : ComponentBase
             form.AddComponentParameter(4, "Width", "320px");
             form.AddAttribute(5, "ChildContent", (RenderFragment)RenderFields);
             form.CloseComponent();
+
+            form.OpenComponent<FluentValidationSummary>(6);
+            form.CloseComponent();
         }));
         card.CloseComponent();
     }

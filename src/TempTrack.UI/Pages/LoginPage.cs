@@ -173,6 +173,9 @@ public class LoginPage : ComponentBase
                     stack.CloseComponent();
                 }));
                 form.CloseComponent();
+
+                form.OpenComponent<FluentValidationSummary>(82);
+                form.CloseComponent();
             }));
             card.CloseComponent();
         }));

@@ -70,6 +70,9 @@ public class RegistrationPage : ComponentBase
         builder.AddComponentParameter(4, "Width", "320px");
         builder.AddAttribute(5, "ChildContent", (RenderFragment)RenderFields);
         builder.CloseComponent();
+
+        builder.OpenComponent<FluentValidationSummary>(6);
+        builder.CloseComponent();
     }
 
     private void RenderFields(RenderTreeBuilder builder)
