@@ -231,6 +231,18 @@ public static class Endpoints
                 return Results.File(pdf, "application/pdf", $"{d.DevEUI}-{year}-{month:00}-{day:00}.pdf");
             }
         });
+
+        reports.MapGet("pdf/overflows", (int month) =>
+        {
+            lock (store.Lock)
+            {
+                var rows = store.Overflows().Where(o => o.Timestamp.Month == month)
+                    .Select(o => $"{o.Timestamp:dd.MM.yyyy HH:mm}  {o.DeviceName,-20} {o.Temperature,7:N2} {o.TemperatureOverflow,7:N2} {o.Humidity,7:N2} {o.HumidityOverflow,7:N2}");
+                var pdf = Pdf.Write($"Prekoracenja - mesec {month}",
+                    ["Vreme             Naziv                  Temp.  Prek.  Vlaz.  Prek.", .. rows]);
+                return Results.File(pdf, "application/pdf", $"overflows-{month:00}.pdf");
+            }
+        });
     }
 }
 

@@ -109,9 +109,7 @@ public class ForgottenPasswordPage : ComponentBase
 
             row.OpenComponent<FluentTextField>(4);
             row.AddComponentParameter(5, "InputMode", InputMode.Email);
-            // The field type is Password, so the typed address is masked even though InputMode
-            // hints an email keyboard.
-            row.AddComponentParameter(6, "TextFieldType", TextFieldType.Password);
+            row.AddComponentParameter(6, "TextFieldType", TextFieldType.Email);
             row.AddComponentParameter(7, "Style", "width: 100%");
             row.AddComponentParameter(8, "Placeholder", "user@mail.example");
             row.AddComponentParameter(9, "Value", _model.Email);

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Microsoft.JSInterop;
 using TempTrack.ApiContracts.DTOs;
 using TempTrack.UI.Services;
 
@@ -35,6 +36,11 @@ public partial class OverflowReport : ComponentBase
     [Inject]
     private ApiClient ApiClient { get; set; } = default!;
 
+    [Inject]
+    private IJSRuntime JsRuntime { get; set; } = default!;
+
+    private bool _isPdfGenerating;
+
     protected override async Task OnInitializedAsync()
     {
         try
@@ -44,6 +50,35 @@ public partial class OverflowReport : ComponentBase
         catch (Exception)
         {
             ToastService.ShowError("Greška prilikom učitavanja izveštaja.");
+        }
+    }
+
+    /// <summary>
+    /// Downloads the chosen month's overflows as a PDF, as HourlyReport.Print does for a day.
+    /// </summary>
+    private async Task Download()
+    {
+        if (_isPdfGenerating)
+        {
+            return;
+        }
+
+        try
+        {
+            _isPdfGenerating = true;
+            var response = await ApiClient.GeneratePdf($"pdf/overflows?month={_selectedMonth}");
+
+            using var ms = new MemoryStream(response);
+            using var streamRef = new DotNetStreamReference(stream: ms, leaveOpen: false);
+            await JsRuntime.InvokeVoidAsync("downloadFileFromStream", $"Prekoračenja {_selectedMonth}.pdf", streamRef);
+        }
+        catch
+        {
+            ToastService.ShowError("Greška prilikom generisanja PDF dokumenta.");
+        }
+        finally
+        {
+            _isPdfGenerating = false;
         }
     }
 }
