@@ -83,13 +83,14 @@ public sealed class AppFixture : IAsyncLifetime
     }
 
     /// <summary>
-    /// The link in the last mail to that address (the backend writes its mail to the log).
+    /// The link in the last mail of that kind ("confirm" or "reset") to that address; the backend
+    /// writes its mail to the log.
     /// </summary>
-    public async Task<string> MailedLink(string email)
+    public async Task<string> MailedLink(string email, string kind)
     {
         for (var i = 0; i < 50; i++)
         {
-            var mail = _apiLog.LastOrDefault(line => line.Contains($"Mail to {email}:"));
+            var mail = _apiLog.LastOrDefault(line => line.Contains($"Mail to {email}: {kind}"));
             if (mail != null)
             {
                 return Regex.Match(mail, @"http\S+").Value;
@@ -140,7 +141,7 @@ public sealed class AppFixture : IAsyncLifetime
         using var http = new HttpClient();
         (await http.PostAsJsonAsync($"{ApiUrl}/account/register",
             new { email, password, confirmedPassword = password, firstName = "Test", lastName = "User" })).EnsureSuccessStatusCode();
-        await http.GetAsync(await MailedLink(email));
+        await http.GetAsync(await MailedLink(email, "confirm"));
     }
 
     public async Task<IPage> NewPage()

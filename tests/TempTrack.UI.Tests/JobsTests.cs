@@ -103,7 +103,7 @@ public class JobsTests(AppFixture app)
         await Register("nova@test.rs");
         await Expect(page.GetByText("Email adresa nova@test.rs je već registrovana.")).ToBeVisibleAsync();
 
-        await page.GotoAsync(await app.MailedLink("nova@test.rs"));
+        await page.GotoAsync(await app.MailedLink("nova@test.rs", "confirm"));
         await page.WaitForURLAsync($"{UiUrl}/account/login?reason=confirmed");
         await Expect(page.GetByText("Uspešno ste potvrdili vaš nalog.")).ToBeVisibleAsync();
         await app.SignIn("nova@test.rs", "tajna123");
@@ -124,7 +124,7 @@ public class JobsTests(AppFixture app)
         await Button(page, "Resetuj lozinku").ClickAsync();
         await Expect(page.GetByText("Link za resetovanje lozinke je poslat na vašu email adresu.")).ToBeVisibleAsync();
         Assert.Contains($"{UiUrl}/account/reset-password?Email=zaboravna%40test.rs&Code=",
-            await app.MailedLink("zaboravna@test.rs"));
+            await app.MailedLink("zaboravna@test.rs", "reset"));
     }
 
     [Fact]
@@ -136,7 +136,7 @@ public class JobsTests(AppFixture app)
             (await http.PostAsJsonAsync($"{ApiUrl}/forgotPassword", new { email = "resetka@test.rs" })).EnsureSuccessStatusCode();
         }
 
-        var link = await app.MailedLink("resetka@test.rs");
+        var link = await app.MailedLink("resetka@test.rs", "reset");
         var page = await app.NewPage();
 
         async Task Submit(string url)
