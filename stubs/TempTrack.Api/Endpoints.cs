@@ -1,10 +1,20 @@
 // Stand-in for the TempTrack backend server: the device, alert and report routes.
+using FluentValidation;
 using TempTrack.ApiContracts.DTOs;
 
 namespace TempTrack.Api;
 
 public static class Endpoints
 {
+    /// <summary>
+    /// The validation problem of a model that its validator refuses, or null for a valid one.
+    /// </summary>
+    public static IResult? Invalid<T>(IValidator<T> validator, T model)
+    {
+        var result = validator.Validate(model);
+        return result.IsValid ? null : Results.ValidationProblem(result.ToDictionary());
+    }
+
     public static void MapDevices(this WebApplication app, Store store, List<DeviceModel> models, ILogger log)
     {
         var devices = app.MapGroup("").RequireAuthorization();
@@ -42,10 +52,9 @@ public static class Endpoints
         // Calibration and the reporting interval have routes of their own, so saving leaves them.
         devices.MapPut("devices/{devEUI}", (string devEUI, DeviceEditModel model) =>
         {
-            var result = new DeviceEditModelValidator().Validate(model);
-            if (!result.IsValid)
+            if (Invalid(new DeviceEditModelValidator(), model) is { } invalid)
             {
-                return Results.ValidationProblem(result.ToDictionary());
+                return invalid;
             }
 
             lock (store.Lock)
@@ -151,10 +160,9 @@ public static class Endpoints
 
         alerts.MapPost("", (Alert alert) =>
         {
-            var result = new AlertValidator().Validate(alert);
-            if (!result.IsValid)
+            if (Invalid(new AlertValidator(), alert) is { } invalid)
             {
-                return Results.ValidationProblem(result.ToDictionary());
+                return invalid;
             }
 
             alert.Id = Guid.NewGuid();
@@ -165,10 +173,9 @@ public static class Endpoints
 
         alerts.MapPut("{id:guid}", (Guid id, Alert alert) =>
         {
-            var result = new AlertValidator().Validate(alert);
-            if (!result.IsValid)
+            if (Invalid(new AlertValidator(), alert) is { } invalid)
             {
-                return Results.ValidationProblem(result.ToDictionary());
+                return invalid;
             }
 
             lock (store.Lock)

@@ -2,7 +2,6 @@
 // UI's ApiClient calls, a SignalR hub, and an uplink route standing in for the LoRaWAN network
 // server. Data is held in memory; mail and downlinks are written to the log.
 using System.Security.Claims;
-using FluentValidation;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Identity;
@@ -46,12 +45,6 @@ app.UseAuthorization();
 static IResult Problem(string field, string message) =>
     Results.ValidationProblem(new Dictionary<string, string[]> { [field] = [message] });
 
-static IResult? Invalid<T>(IValidator<T> validator, T model)
-{
-    var result = validator.Validate(model);
-    return result.IsValid ? null : Results.ValidationProblem(result.ToDictionary());
-}
-
 string NewCode() => Convert.ToHexString(Guid.NewGuid().ToByteArray());
 
 // Account
@@ -91,7 +84,7 @@ app.MapPost("account/signout", async (HttpContext http) =>
 
 app.MapPost("account/register", (HttpRequest http, RegistrationModel model) =>
 {
-    if (Invalid(new RegistrationModelValidator(), model) is { } invalid)
+    if (Endpoints.Invalid(new RegistrationModelValidator(), model) is { } invalid)
     {
         return invalid;
     }
