@@ -179,7 +179,7 @@ public class JobsTests(AppFixture app)
         var card = page.Locator("fluent-card", new() { HasText = dev });
         await Expect(card).ToContainTextAsync("E2E kartica");
         await Expect(card).ToContainTextAsync("22.5°C");
-        await Expect(card).ToContainTextAsync("2.5");
+        await Expect(card.Locator("div.stack-horizontal:has(svg:has(title:text-is('Temperatura u porastu'))) > p")).ToHaveTextAsync("2.5");
         await Expect(card).ToContainTextAsync("45 %");
         await Expect(card).ToContainTextAsync("-5");
         await Expect(card).ToContainTextAsync("Just now");
@@ -216,11 +216,11 @@ public class JobsTests(AppFixture app)
         await Expect(page.Locator(".apex-chart").First.Locator(".apex-mark")).ToHaveCountAsync(12);
         await Expect(page.Locator("tr")).ToHaveCountAsync(11);
         await Expect(page.GetByText("12 items")).ToBeVisibleAsync();
-        await Expect(page.Locator("tr").Nth(1)).ToContainTextAsync("31");
+        await Expect(page.Locator("tr").Nth(1).Locator("td[col-index='2']")).ToHaveTextAsync("31");
 
         await Uplink(dev, 35m, 60m);
         await Expect(page.GetByText("13 items")).ToBeVisibleAsync();
-        await Expect(page.Locator("tr").Nth(1)).ToContainTextAsync("35");
+        await Expect(page.Locator("tr").Nth(1).Locator("td[col-index='2']")).ToHaveTextAsync("35");
         await Expect(page.Locator(".apex-chart").First.Locator(".apex-mark")).ToHaveCountAsync(13);
 
         await Button(page, "Kalibracija").ClickAsync();
@@ -346,7 +346,7 @@ public class JobsTests(AppFixture app)
         var page = await app.SignIn();
         await page.GotoAsync($"{UiUrl}/reports/hourly-report");
         await Choose(page, page.Locator("fluent-select"), dev);
-        await Expect(page.Locator("tr", new() { HasText = "15.00" })).ToContainTextAsync("00");
+        await Expect(page.Locator("tr", new() { HasText = "15.00" }).Locator("td[col-index='1']")).ToHaveTextAsync("00");
 
         var yesterday = DateTime.Today.AddDays(-1);
         var date = page.Locator("fluent-text-field.fluent-datepicker input");
@@ -395,8 +395,8 @@ public class JobsTests(AppFixture app)
         await page.GotoAsync($"{UiUrl}/reports/overflow");
         var rows = page.Locator("tr", new() { HasText = "E2E prekoracenja" });
         await Expect(rows).ToHaveCountAsync(1);
-        await Expect(rows).ToContainTextAsync("30.00");
-        await Expect(rows).ToContainTextAsync("5.00");
+        await Expect(rows.Locator("td[col-index='4']")).ToHaveTextAsync("30.00");
+        await Expect(rows.Locator("td[col-index='6']")).ToHaveTextAsync("5.00");
 
         var pdf = await Download(page, Button(page, "Preuzmi"));
         Assert.Contains("E2E prekoracenja", pdf);

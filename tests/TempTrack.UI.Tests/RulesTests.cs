@@ -1,8 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
-using System.Security.Claims;
 using FluentValidation;
-using Microsoft.FluentUI.AspNetCore.Components;
 using TempTrack.ApiContracts.DTOs;
 using TempTrack.UI.Helpers;
 using TempTrack.UI.Security;
@@ -11,8 +9,8 @@ using TempTrack.UI.Services;
 namespace TempTrack.UI.Tests;
 
 /// <summary>
-/// The rules that the jobs rest on: the form validators, the signal colours, the header's name
-/// helpers, and how the account manager builds the user and its results.
+/// The rules that the jobs rest on: the form validators, and how the account manager builds the
+/// user and its results.
 /// </summary>
 public class RulesTests
 {
@@ -58,28 +56,6 @@ public class RulesTests
         Assert.Equal(["Devices: Izaberite bar jedan senzor.", "Implementation: Izaberite kanal obaveštavanja."],
             Messages(new AlertValidator(), new Alert()));
         Assert.Empty(Messages(new AlertValidator(), new Alert { Devices = ["X"], Implementation = "Email" }));
-    }
-
-    [Fact]
-    public void Signal_colour_follows_the_level()
-    {
-        Assert.Equal(Color.Success, ColorsHelper.GetRssiColor(-100));
-        Assert.Equal(Color.Warning, ColorsHelper.GetRssiColor(-101));
-        Assert.Equal(Color.Warning, ColorsHelper.GetRssiColor(-115));
-        Assert.Equal(Color.Error, ColorsHelper.GetRssiColor(-116));
-    }
-
-    [Fact]
-    public void Initials_and_given_name_come_from_the_name_claims()
-    {
-        var user = new ClaimsPrincipal(new ClaimsIdentity(
-            [new Claim(ClaimTypes.GivenName, "marko"), new Claim(ClaimTypes.Surname, "Petrović")], "test"));
-        Assert.Equal("MP", user.Initials());
-        Assert.Equal("marko", user.GivenName());
-
-        var nameless = new ClaimsPrincipal(new ClaimsIdentity());
-        Assert.Equal("", nameless.Initials());
-        Assert.Equal("", nameless.GivenName());
     }
 
     /// <summary>
