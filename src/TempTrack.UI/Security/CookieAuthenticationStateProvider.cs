@@ -29,7 +29,6 @@ internal class CookieAuthenticationStateProvider : AuthenticationStateProvider, 
             var claims = new List<Claim>
             {
                 new(ClaimTypes.Name, user.Email),
-                new(ClaimTypes.Email, user.Email),
                 new(ClaimTypes.GivenName, user.FirstName),
                 new(ClaimTypes.Surname, user.LastName),
             };
