@@ -143,11 +143,11 @@ public class Store
     public IEnumerable<MinAndMaxValuesView> MinMax() =>
         from reading in Readings
         join device in Devices on reading.DevEUI equals device.DevEUI
-        group reading by (device.Name, reading.Local.Date) into day
-        orderby day.Key.Date, day.Key.Name
+        group reading by (Device: device, reading.Local.Date) into day
+        orderby day.Key.Date, day.Key.Device.Name
         select new MinAndMaxValuesView
         {
-            DeviceName = day.Key.Name,
+            DeviceName = day.Key.Device.Name,
             Date = day.Key.Date,
             MinTemperature = day.Min(r => r.Temperature),
             MaxTemperature = day.Max(r => r.Temperature),
