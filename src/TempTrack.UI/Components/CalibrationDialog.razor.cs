@@ -1,3 +1,4 @@
+using System.Globalization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components;
 using TempTrack.ApiContracts.DTOs;
@@ -9,6 +10,9 @@ public partial class CalibrationDialog : IDialogContentComponent<DeviceEditModel
 {
     [Inject]
     private ApiClient ApiClient { get; set; } = default!;
+
+    [Inject]
+    private IToastService ToastService { get; set; } = default!;
 
     [Parameter]
     public DeviceEditModel? Content { get; set; }
@@ -25,7 +29,9 @@ public partial class CalibrationDialog : IDialogContentComponent<DeviceEditModel
             await Dialog.CloseAsync();
         }
         catch (Exception)
-        { }
+        {
+            ToastService.ShowError("Neuspešno čuvanje kalibracije. Pokušajte ponovo.");
+        }
     }
 
     /// <summary>
@@ -35,12 +41,12 @@ public partial class CalibrationDialog : IDialogContentComponent<DeviceEditModel
     {
         try
         {
-            // Parses with the current culture, so "21.5" may be rejected where the decimal
-            // separator is a comma.
-            Content!.Calibration = decimal.Parse(value ?? "0");
+            // Parses with the invariant culture, so the dot that the field's pattern asks for is
+            // the decimal separator.
+            Content!.Calibration = decimal.Parse(value ?? "0", CultureInfo.InvariantCulture);
         }
         catch { }
     }
 
-    private string? GetCalibrationValue => Content!.Calibration.ToString();
+    private string? GetCalibrationValue => Content!.Calibration.ToString(CultureInfo.InvariantCulture);
 }

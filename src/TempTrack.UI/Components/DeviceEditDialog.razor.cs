@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq.Expressions;
 using Blazored.FluentValidation;
 using Microsoft.AspNetCore.Components;
@@ -509,9 +510,9 @@ namespace TempTrack.UI.Components
             // Parse calibration value safely
             try
             {
-                // A null value counts as zero. The string is parsed with the current culture, so
-                // the decimal separator it accepts depends on the browser's culture.
-                _model.Calibration = decimal.Parse(value ?? "0");
+                // A null value counts as zero. The string is parsed with the invariant culture,
+                // so the dot that the field's pattern asks for is the decimal separator.
+                _model.Calibration = decimal.Parse(value ?? "0", CultureInfo.InvariantCulture);
             }
             catch
             {
@@ -520,9 +521,9 @@ namespace TempTrack.UI.Components
         }
         
         /// <summary>
-        /// Formatted with the current culture, so the text shown round-trips through
+        /// Formatted with the invariant culture, so the text shown round-trips through
         /// SetCalibrationValue.
         /// </summary>
-        private string GetCalibrationValue => _model.Calibration.ToString();
+        private string GetCalibrationValue => _model.Calibration.ToString(CultureInfo.InvariantCulture);
     }
 }
