@@ -171,7 +171,7 @@ namespace TempTrack.UI.Components
                     footer.OpenComponent<FluentSpacer>(85);
                     footer.CloseComponent();
                     AddIcon(footer, 87, new Icons.Regular.Size20.ArrowSort().WithColor(ColorsHelper.GetRssiColor(Device.Rssi)), title: $"RSSI: {Device.Rssi} dBm");
-                    AddIcon(footer, 92, new Icons.Regular.Size20.CellularData1().WithColor(ColorsHelper.GetRssiColor(Device.Snr)), title: $"SNR: {Device.Snr} dB");
+                    AddIcon(footer, 92, new Icons.Regular.Size20.CellularData1().WithColor(ColorsHelper.GetSnrColor(Device.Snr)), title: $"SNR: {Device.Snr} dB");
                 }));
                 card.CloseComponent();
             }));

@@ -14,4 +14,15 @@ public static class ColorsHelper
         >= -115 => Color.Warning,
         _ => Color.Error,
     };
+
+    /// <summary>
+    /// The same colours for the signal-to-noise ratio in dB: green where every spreading factor
+    /// still decodes (-7.5 dB at SF7), amber below that, red near the -20 dB limit of SF12.
+    /// </summary>
+    public static Color GetSnrColor(decimal snr) => snr switch
+    {
+        >= -7 => Color.Success,
+        >= -15 => Color.Warning,
+        _ => Color.Error,
+    };
 }
