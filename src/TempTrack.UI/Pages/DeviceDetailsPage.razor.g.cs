@@ -64,6 +64,8 @@ namespace TempTrack.UI.Pages
                         __builder4.AddMarkupContent(13, "\r\n            Kalibracija\r\n        ");
                     }
                     ));
+                    // Until the device has loaded, and after its load failed, there is nothing to calibrate.
+                    __builder3.AddComponentParameter(187, "Disabled", _device == null);
                     __builder3.CloseComponent();
                 }
                 ));
