@@ -70,10 +70,24 @@ public partial class HourlyReport : ComponentBase
     /// </summary>
     private async Task GetReport()
     {
-        // Date.Value throws if the date picker is cleared to null.
-        var report = await ApiClient.GetHourlyReport(SelectedDevice, Date.Value.Year, Date.Value.Month);
+        // A date picker cleared to null leaves no day to show.
+        if (_date == null)
+        {
+            _dataSource = [];
+            return;
+        }
 
-        _dataSource = report?.Where(x => x.Day == _date.Value.Day).ToArray() ?? [];
+        var device = _selectedDevice;
+        var date = _date.Value;
+        var report = await ApiClient.GetHourlyReport(device, date.Year, date.Month);
+
+        // A change of sensor or date while this load ran has started a newer load, whose rows win.
+        if (device != _selectedDevice || date != _date)
+        {
+            return;
+        }
+
+        _dataSource = report?.Where(x => x.Day == date.Day).ToArray() ?? [];
 
         StateHasChanged();
     }
