@@ -144,15 +144,18 @@ public sealed class AppFixture : IAsyncLifetime
         await http.GetAsync(await MailedLink(email, "confirm"));
     }
 
-    public async Task<IPage> NewPage()
+    public async Task<IPage> NewPage(string? locale = null)
     {
-        var context = await Browser.NewContextAsync(new() { ViewportSize = new() { Width = 1280, Height = 900 }, AcceptDownloads = true });
+        var context = await Browser.NewContextAsync(new()
+        {
+            ViewportSize = new() { Width = 1280, Height = 900 }, AcceptDownloads = true, Locale = locale
+        });
         return await context.NewPageAsync();
     }
 
-    public async Task<IPage> SignIn(string email = AdminEmail, string password = AdminPassword)
+    public async Task<IPage> SignIn(string email = AdminEmail, string password = AdminPassword, string? locale = null)
     {
-        var page = await NewPage();
+        var page = await NewPage(locale);
         await page.GotoAsync($"{UiUrl}/account/login");
         await page.FillAsync("input[type=email]", email);
         await page.FillAsync("input[type=password]", password);

@@ -172,7 +172,7 @@ public class JobsTests(AppFixture app)
     {
         const string dev = "E2E0000000000006";
         await Uplink(dev, 20m, 50m, rssi: -120);
-        await Uplink(dev, 22.5m, 45m, rssi: -120);
+        await Uplink(dev, 22.5m, 45m, rssi: -120, snr: -18);
         await SetLimits(dev, "E2E kartica", maxTemperature: 22);
 
         var page = await app.SignIn();
@@ -186,6 +186,7 @@ public class JobsTests(AppFixture app)
         await Expect(card.Locator("svg:has(title:text-is('Temperatura u porastu'))")).ToHaveCountAsync(1);
         await Expect(card.Locator("svg:has(title:text-is('Vlažnost vazduha u opadanju'))")).ToHaveCountAsync(1);
         await Expect(card.Locator("svg:has(title:text-is('RSSI: -120 dBm'))")).ToHaveAttributeAsync("style", new Regex("--error"));
+        await Expect(card.Locator("svg:has(title:text-is('SNR: -18 dB'))")).ToHaveAttributeAsync("style", new Regex("--error"));
         await Expect(card.Locator("h1", new() { HasText = "°C" })).ToHaveAttributeAsync("style", new Regex("--error"));
 
         await Uplink(dev, 18m, 40m, rssi: -120);
@@ -206,7 +207,12 @@ public class JobsTests(AppFixture app)
             await Uplink(dev, 20m + i, 40m + i, timestamp: start.AddMinutes(30 * i));
         }
 
-        var page = await app.SignIn();
+        // A browser culture whose decimal separator is a comma: the calibration field still takes a dot.
+        var page = await app.SignIn(locale: "sr-Latn-RS");
+        await page.GotoAsync($"{UiUrl}/device/E2E00000000000FF");
+        await Expect(page.GetByText("Neuspešno učitavanje podataka")).ToBeVisibleAsync();
+        await Expect(Button(page, "Kalibracija")).ToHaveAttributeAsync("disabled", "");
+
         await page.GotoAsync($"{UiUrl}/device/{dev}");
         foreach (var title in new[] { "Temperatura", "Vlažnost vazduha", "Min - Max temperatura", "Min - Max vlažnost" })
         {
@@ -238,7 +244,8 @@ public class JobsTests(AppFixture app)
     {
         const string dev = "E2E0000000000008";
         await Uplink(dev, 20m, 50m);
-        var page = await app.SignIn();
+        // A browser culture whose decimal separator is a comma: the calibration field still takes a dot.
+        var page = await app.SignIn(locale: "sr-Latn-RS");
         await page.GotoAsync($"{UiUrl}/devices");
         await page.Locator("fluent-anchor", new() { HasText = dev }).ClickAsync();
         var panel = page.Locator("fluent-dialog");
@@ -342,6 +349,8 @@ public class JobsTests(AppFixture app)
         await Uplink(dev, 20m, 50m, timestamp: today.AddHours(-15));
         await Uplink(dev, 22m, 50m, timestamp: today.AddHours(-15).AddMinutes(30));
         await Uplink(dev, 15m, 50m, timestamp: today.AddMinutes(5));
+        const string slow = "E2E0000000000014";
+        await Uplink(slow, 33m, 50m, timestamp: today.AddHours(-15));
 
         var page = await app.SignIn();
         await page.GotoAsync($"{UiUrl}/reports/hourly-report");
@@ -360,6 +369,22 @@ public class JobsTests(AppFixture app)
         var pdf = await Download(page, Button(page, "Štampaj"));
         Assert.Contains("09h", pdf);
         Assert.Contains("21.00", pdf);
+
+        // The report of a sensor chosen and left at once arrives after that of the sensor chosen next.
+        var release = new TaskCompletionSource();
+        await page.RouteAsync(url => url.Contains($"DevEUI={slow}"), async route =>
+        {
+            await release.Task;
+            await route.ContinueAsync();
+        });
+        await Choose(page, page.Locator("fluent-select"), slow);
+        await Choose(page, page.Locator("fluent-select"), dev);
+        await Expect(row).ToContainTextAsync("22.00");
+        await page.RunAndWaitForResponseAsync(() => { release.SetResult(); return Task.CompletedTask; },
+            response => response.Url.Contains($"DevEUI={slow}"));
+        await page.WaitForTimeoutAsync(1000);
+        await Expect(row).ToContainTextAsync("22.00");
+        await Expect(page.Locator("tr", new() { HasText = "33.00" })).ToHaveCountAsync(0);
     }
 
     [Fact]
