@@ -59,7 +59,7 @@ namespace TempTrack.UI.Pages
                     __builder3.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentButton>(8);
                     __builder3.AddComponentParameter(9, "Appearance", Microsoft.FluentUI.AspNetCore.Components.Appearance.Accent);
                     __builder3.AddComponentParameter(10, "IconStart", new Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24.Beaker());
-                    __builder3.AddComponentParameter(11, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OpenCalibationDialog));
+                    __builder3.AddComponentParameter(11, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OpenCalibrationDialog));
                     __builder3.AddAttribute(12, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
                         __builder4.AddMarkupContent(13, "\r\n            Kalibracija\r\n        ");
                     }
@@ -155,7 +155,7 @@ namespace TempTrack.UI.Pages
                                     }
                                     ));
                                     __builder6.AddComponentReferenceCapture(73, (__value) => {
-                                        _chart1 = (ApexChart<ChartData>)__value;
+                                        _temperatureChart = (ApexChart<ChartData>)__value;
                                     }
                                     );
                                     __builder6.CloseComponent();
@@ -201,7 +201,7 @@ namespace TempTrack.UI.Pages
                                     }
                                     ));
                                     __builder6.AddComponentReferenceCapture(100, (__value) => {
-                                        _chart2 = (ApexChart<ChartData>)__value;
+                                        _humidityChart = (ApexChart<ChartData>)__value;
                                     }
                                     );
                                     __builder6.CloseComponent();
@@ -231,22 +231,22 @@ namespace TempTrack.UI.Pages
                                         ));
                                         __builder6.CloseComponent();
                                     }
-                                    __builder6.OpenComponent<ApexCharts.ApexChart<DeviceDetailsPage.ChartData1>>(115);
+                                    __builder6.OpenComponent<ApexCharts.ApexChart<DeviceDetailsPage.MinMaxChartData>>(115);
                                     __builder6.AddComponentParameter(116, "Title", "Min - Max temperatura");
                                     __builder6.AddComponentParameter(117, "XAxisType", (ApexCharts.XAxisType?)ApexCharts.XAxisType.Category);
                                     __builder6.AddComponentParameter(118, "OnRendered", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => _chartsReady[2] = true));
-                                    __builder6.AddComponentParameter(119, "Options", _chartOptions1[0]);
+                                    __builder6.AddComponentParameter(119, "Options", _minMaxChartOptions[0]);
                                     __builder6.AddAttribute(120, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder7) => {
-                                        __builder7.OpenComponent<ApexCharts.ApexRangeSeries<DeviceDetailsPage.ChartData1>>(121);
-                                        __builder7.AddComponentParameter(122, "Items", (IEnumerable<DeviceDetailsPage.ChartData1>)MinMaxTemperatures);
-                                        __builder7.AddComponentParameter(123, "XValue", (System.Func<DeviceDetailsPage.ChartData1, System.Object>)((DeviceDetailsPage.ChartData1 data) => data.Month));
-                                        __builder7.AddComponentParameter(124, "YMinValue", (System.Func<DeviceDetailsPage.ChartData1, System.Decimal>)((DeviceDetailsPage.ChartData1 data) => data.Min));
-                                        __builder7.AddComponentParameter(125, "YMaxValue", (System.Func<DeviceDetailsPage.ChartData1, System.Decimal>)((DeviceDetailsPage.ChartData1 data) => data.Max));
+                                        __builder7.OpenComponent<ApexCharts.ApexRangeSeries<DeviceDetailsPage.MinMaxChartData>>(121);
+                                        __builder7.AddComponentParameter(122, "Items", (IEnumerable<DeviceDetailsPage.MinMaxChartData>)MinMaxTemperatures);
+                                        __builder7.AddComponentParameter(123, "XValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Object>)((DeviceDetailsPage.MinMaxChartData data) => data.Day));
+                                        __builder7.AddComponentParameter(124, "YMinValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Decimal>)((DeviceDetailsPage.MinMaxChartData data) => data.Min));
+                                        __builder7.AddComponentParameter(125, "YMaxValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Decimal>)((DeviceDetailsPage.MinMaxChartData data) => data.Max));
                                         __builder7.CloseComponent();
                                     }
                                     ));
                                     __builder6.AddComponentReferenceCapture(126, (__value) => {
-                                        _chart3 = (ApexChart<ChartData1>)__value;
+                                        _minMaxTemperatureChart = (ApexChart<MinMaxChartData>)__value;
                                     }
                                     );
                                     __builder6.CloseComponent();
@@ -276,22 +276,22 @@ namespace TempTrack.UI.Pages
                                         ));
                                         __builder6.CloseComponent();
                                     }
-                                    __builder6.OpenComponent<ApexCharts.ApexChart<DeviceDetailsPage.ChartData1>>(141);
+                                    __builder6.OpenComponent<ApexCharts.ApexChart<DeviceDetailsPage.MinMaxChartData>>(141);
                                     __builder6.AddComponentParameter(142, "Title", "Min - Max vlažnost");
                                     __builder6.AddComponentParameter(143, "XAxisType", (ApexCharts.XAxisType?)ApexCharts.XAxisType.Category);
                                     __builder6.AddComponentParameter(144, "OnRendered", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => _chartsReady[3] = true));
-                                    __builder6.AddComponentParameter(145, "Options", _chartOptions1[1]);
+                                    __builder6.AddComponentParameter(145, "Options", _minMaxChartOptions[1]);
                                     __builder6.AddAttribute(146, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder7) => {
-                                        __builder7.OpenComponent<ApexCharts.ApexRangeSeries<DeviceDetailsPage.ChartData1>>(147);
-                                        __builder7.AddComponentParameter(148, "Items", (IEnumerable<DeviceDetailsPage.ChartData1>)MinMaxHumidity);
-                                        __builder7.AddComponentParameter(149, "XValue", (System.Func<DeviceDetailsPage.ChartData1, System.Object>)((DeviceDetailsPage.ChartData1 data) => data.Month));
-                                        __builder7.AddComponentParameter(150, "YMinValue", (System.Func<DeviceDetailsPage.ChartData1, System.Decimal>)((DeviceDetailsPage.ChartData1 data) => data.Min));
-                                        __builder7.AddComponentParameter(151, "YMaxValue", (System.Func<DeviceDetailsPage.ChartData1, System.Decimal>)((DeviceDetailsPage.ChartData1 data) => data.Max));
+                                        __builder7.OpenComponent<ApexCharts.ApexRangeSeries<DeviceDetailsPage.MinMaxChartData>>(147);
+                                        __builder7.AddComponentParameter(148, "Items", (IEnumerable<DeviceDetailsPage.MinMaxChartData>)MinMaxHumidity);
+                                        __builder7.AddComponentParameter(149, "XValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Object>)((DeviceDetailsPage.MinMaxChartData data) => data.Day));
+                                        __builder7.AddComponentParameter(150, "YMinValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Decimal>)((DeviceDetailsPage.MinMaxChartData data) => data.Min));
+                                        __builder7.AddComponentParameter(151, "YMaxValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Decimal>)((DeviceDetailsPage.MinMaxChartData data) => data.Max));
                                         __builder7.CloseComponent();
                                     }
                                     ));
                                     __builder6.AddComponentReferenceCapture(152, (__value) => {
-                                        _chart4 = (ApexChart<ChartData1>)__value;
+                                        _minMaxHumidityChart = (ApexChart<MinMaxChartData>)__value;
                                     }
                                     );
                                     __builder6.CloseComponent();
@@ -388,13 +388,13 @@ namespace TempTrack.UI.Pages
 
     private System.Threading.Timer _timer;
     private HubConnection _hubConnection;
-    private ApexChart<ChartData> _chart1;
-    private ApexChart<ChartData> _chart2;
-    private ApexChart<ChartData1> _chart3;
-    private ApexChart<ChartData1> _chart4;
+    private ApexChart<ChartData> _temperatureChart;
+    private ApexChart<ChartData> _humidityChart;
+    private ApexChart<MinMaxChartData> _minMaxTemperatureChart;
+    private ApexChart<MinMaxChartData> _minMaxHumidityChart;
     private readonly bool[] _chartsReady = new bool[4];
     private readonly ApexChartOptions<ChartData>[] _chartOptions = new ApexChartOptions<ChartData>[2];
-    private readonly ApexChartOptions<ChartData1>[] _chartOptions1 = new ApexChartOptions<ChartData1>[2];
+    private readonly ApexChartOptions<MinMaxChartData>[] _minMaxChartOptions = new ApexChartOptions<MinMaxChartData>[2];
 
     protected override async Task OnInitializedAsync()
     {
@@ -406,10 +406,10 @@ namespace TempTrack.UI.Pages
             if (_device?.DeviceCard.DevEUI == dev)
             {
                 await Reload();
-                await _chart1.ResetSeriesAsync(true, false);
-                await _chart2.ResetSeriesAsync(true, false);
-                await _chart3.ResetSeriesAsync(true, false);
-                await _chart4.ResetSeriesAsync(true, false);
+                await _temperatureChart.ResetSeriesAsync(true, false);
+                await _humidityChart.ResetSeriesAsync(true, false);
+                await _minMaxTemperatureChart.ResetSeriesAsync(true, false);
+                await _minMaxHumidityChart.ResetSeriesAsync(true, false);
                 StateHasChanged();
             }
         });
@@ -497,7 +497,7 @@ namespace TempTrack.UI.Pages
             }
         };
         
-        _chartOptions1[0] = new ApexChartOptions<ChartData1>
+        _minMaxChartOptions[0] = new ApexChartOptions<MinMaxChartData>
         {
             Chart = new ApexCharts.Chart
             {
@@ -509,7 +509,7 @@ namespace TempTrack.UI.Pages
             }
         };
         
-        _chartOptions1[1] = new ApexChartOptions<ChartData1>
+        _minMaxChartOptions[1] = new ApexChartOptions<MinMaxChartData>
         {
             Chart = new ApexCharts.Chart
             {
@@ -549,7 +549,7 @@ namespace TempTrack.UI.Pages
         await _timer.DisposeAsync();
     }
 
-    private async Task OpenCalibationDialog()
+    private async Task OpenCalibrationDialog()
     {
         var parameters = new DialogParameters
         {
@@ -569,7 +569,7 @@ namespace TempTrack.UI.Pages
     
     public record ChartData(DateTime Timestamp, decimal Value);
 
-    public record ChartData1(string Month, decimal Min, decimal Max);
+    public record MinMaxChartData(string Day, decimal Min, decimal Max);
 
     private IQueryable<SensorValues> Last100 =>
         _device.Values
@@ -587,22 +587,22 @@ namespace TempTrack.UI.Pages
             .Select(x => new ChartData(x.Timestamp.DateTime.ToLocalTime(), x.Humidity))
             .AsQueryable();
 
-    private IQueryable<ChartData1> MinMaxTemperatures =>
+    private IQueryable<MinMaxChartData> MinMaxTemperatures =>
         _device.Values
             .Where(x => x.Year == DateTime.Now.Year && x.Month == DateTime.Now.Month)
             .GroupBy(x => x.Day)
-            .Select(x => new ChartData1($"{x.Key:00}", x.Min(values => values.CalibratedTemperature),
+            .Select(x => new MinMaxChartData($"{x.Key:00}", x.Min(values => values.CalibratedTemperature),
                 x.Max(values => values.CalibratedTemperature)))
-            .OrderBy(x=>x.Month)
+            .OrderBy(x=>x.Day)
             .AsQueryable();
     
-    private IQueryable<ChartData1> MinMaxHumidity =>
+    private IQueryable<MinMaxChartData> MinMaxHumidity =>
         _device.Values
             .Where(x => x.Year == DateTime.Now.Year && x.Month == DateTime.Now.Month)
             .GroupBy(x => x.Day)
-            .Select(x => new ChartData1($"{x.Key:00}", x.Min(values => values.Humidity),
+            .Select(x => new MinMaxChartData($"{x.Key:00}", x.Min(values => values.Humidity),
                 x.Max(values => values.Humidity)))
-            .OrderBy(x=>x.Month)
+            .OrderBy(x=>x.Day)
             .AsQueryable();
     }
 }
