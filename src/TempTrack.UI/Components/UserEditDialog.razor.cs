@@ -88,7 +88,7 @@ public class UserEditDialog : ComponentBase, IDialogContentComponent<UserInfo>
                         roles.OpenComponent<FluentCheckbox>(37);
                         roles.AddComponentParameter(38, "Value", IsInRole(role));
                         roles.AddComponentParameter(39, "ValueChanged",
-                            EventCallback.Factory.Create<bool>(this, selected => AddRole(role, selected)));
+                            EventCallback.Factory.Create<bool>(this, selected => SetRole(role, selected)));
                         roles.AddAttribute(40, "ChildContent", (RenderFragment)(checkbox => checkbox.AddContent(41, role.Name)));
                         roles.CloseComponent();
                     }
@@ -144,7 +144,7 @@ public class UserEditDialog : ComponentBase, IDialogContentComponent<UserInfo>
     /// Called with the new checkbox state; true adds the role name and false removes it. Adding a
     /// name already present may duplicate it if Roles is a list.
     /// </summary>
-    private void AddRole(Role role, bool selected)
+    private void SetRole(Role role, bool selected)
     {
         if (selected)
             Content.Roles.Add(role.Name);

@@ -28,7 +28,7 @@ public partial class ResetPasswordPage
     /// Runs only after the FluentValidation validator passes on the form. Email and ResetCode come
     /// from the query string and may still be null.
     /// </summary>
-    private async Task RestPassword()
+    private async Task ResetPassword()
     {
         try
         {
