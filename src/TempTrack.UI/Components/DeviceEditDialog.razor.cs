@@ -66,7 +66,7 @@ namespace TempTrack.UI.Components
                 // Blazor diffs renders by them. Gaps between them are allowed, so new elements can
                 // take unused numbers without renumbering the rest.
                 builder.OpenComponent<FluentMessageBar>(0);
-                builder.AddComponentParameter(1, "Intent", (MessageIntent?)_intent);
+                builder.AddComponentParameter(1, "Intent", _intent);
                 builder.AddComponentParameter(2, "AllowDismiss", false);
                 builder.AddAttribute(3, "ChildContent", (RenderFragment)(message => message.AddContent(4, _message)));
                 builder.CloseComponent();
@@ -86,7 +86,7 @@ namespace TempTrack.UI.Components
                 form.OpenComponent<FluentStack>(11);
                 form.AddComponentParameter(12, "Orientation", Orientation.Vertical);
                 form.AddComponentParameter(13, "Width", "100%");
-                form.AddComponentParameter(14, "VerticalGap", (int?)4);
+                form.AddComponentParameter(14, "VerticalGap", 4);
                 form.AddAttribute(15, "ChildContent", (RenderFragment)(fields =>
                 {
                     // Device identifier (read only)
@@ -105,7 +105,7 @@ namespace TempTrack.UI.Components
                     fields.AddComponentParameter(26, "Style", "width: 100%");
                     fields.AddComponentParameter(27, "AutoComplete", "false");
                     fields.AddComponentParameter(28, "Immediate", true);
-                    fields.AddComponentParameter(29, "Spellcheck", (bool?)false);
+                    fields.AddComponentParameter(29, "Spellcheck", false);
                     fields.AddComponentParameter(30, "Value", _model.Name);
                     fields.AddComponentParameter(31, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _model.Name = value));
                     fields.AddComponentParameter(32, "ValueExpression", (Expression<Func<string>>)(() => _model.Name));
@@ -156,22 +156,22 @@ namespace TempTrack.UI.Components
                             row.CloseComponent();
 
                             row.OpenComponent<FluentButton>(64);
-                            row.AddComponentParameter(65, "IconStart", (Icon)new Icons.Regular.Size24.Checkmark());
-                            row.AddComponentParameter(66, "Appearance", (Appearance?)Appearance.Stealth);
+                            row.AddComponentParameter(65, "IconStart", new Icons.Regular.Size24.Checkmark());
+                            row.AddComponentParameter(66, "Appearance", Appearance.Stealth);
                             row.AddComponentParameter(67, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Calibrate));
                             row.AddComponentParameter(68, "Loading", _isCalibrating);
                             // Type Button keeps these row buttons from submitting the enclosing
                             // form. Without it, clicking one would also trigger validation and
                             // Save.
-                            row.AddComponentParameter(69, "Type", (ButtonType?)ButtonType.Button);
+                            row.AddComponentParameter(69, "Type", ButtonType.Button);
                             row.CloseComponent();
 
                             row.OpenComponent<FluentButton>(71);
                             row.AddComponentParameter(72, "IconStart", new Icons.Regular.Size24.Dismiss().WithColor(Color.Error));
-                            row.AddComponentParameter(73, "Appearance", (Appearance?)Appearance.Stealth);
+                            row.AddComponentParameter(73, "Appearance", Appearance.Stealth);
                             row.AddComponentParameter(74, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ResetCalibration));
                             row.AddComponentParameter(75, "Loading", _isResettingCalibration);
-                            row.AddComponentParameter(76, "Type", (ButtonType?)ButtonType.Button);
+                            row.AddComponentParameter(76, "Type", ButtonType.Button);
                             row.CloseComponent();
                         }));
                         section.CloseComponent();
@@ -201,11 +201,11 @@ namespace TempTrack.UI.Components
                             row.CloseComponent();
 
                             row.OpenComponent<FluentButton>(96);
-                            row.AddComponentParameter(97, "IconStart", (Icon)new Icons.Regular.Size24.Checkmark());
-                            row.AddComponentParameter(98, "Appearance", (Appearance?)Appearance.Stealth);
+                            row.AddComponentParameter(97, "IconStart", new Icons.Regular.Size24.Checkmark());
+                            row.AddComponentParameter(98, "Appearance", Appearance.Stealth);
                             row.AddComponentParameter(99, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SetReportingInterval));
                             row.AddComponentParameter(100, "Loading", _isSettingReportingInterval);
-                            row.AddComponentParameter(101, "Type", (ButtonType?)ButtonType.Button);
+                            row.AddComponentParameter(101, "Type", ButtonType.Button);
                             row.CloseComponent();
                         }));
                         section.CloseComponent();
@@ -314,8 +314,8 @@ namespace TempTrack.UI.Components
                         buttons.CloseComponent();
 
                         buttons.OpenComponent<FluentButton>(169);
-                        buttons.AddComponentParameter(170, "Appearance", (Appearance?)Appearance.Neutral);
-                        buttons.AddComponentParameter(171, "Type", (ButtonType?)ButtonType.Button);
+                        buttons.AddComponentParameter(170, "Appearance", Appearance.Neutral);
+                        buttons.AddComponentParameter(171, "Type", ButtonType.Button);
                         // Cancel closes without calling the API. Edits already sent by the
                         // calibration and interval buttons have been stored by then and stay in
                         // effect.
@@ -324,8 +324,8 @@ namespace TempTrack.UI.Components
                         buttons.CloseComponent();
 
                         buttons.OpenComponent<FluentButton>(176);
-                        buttons.AddComponentParameter(177, "Appearance", (Appearance?)Appearance.Accent);
-                        buttons.AddComponentParameter(178, "Type", (ButtonType?)ButtonType.Submit);
+                        buttons.AddComponentParameter(177, "Appearance", Appearance.Accent);
+                        buttons.AddComponentParameter(178, "Type", ButtonType.Submit);
                         buttons.AddComponentParameter(179, "Loading", _isSaving);
                         buttons.AddAttribute(180, "ChildContent", (RenderFragment)(label => label.AddContent(181, "Sačuvaj")));
                         buttons.CloseComponent();

@@ -78,7 +78,7 @@ namespace TempTrack.UI.Components
                     {
                         temperature.OpenComponent<FluentLabel>(29);
                         temperature.AddComponentParameter(30, "Typo", Typography.HeroTitle);
-                        temperature.AddComponentParameter(31, "Color", (Color?)(Device.TemperatureAlert ? Color.Error : Color.Neutral));
+                        temperature.AddComponentParameter(31, "Color", Device.TemperatureAlert ? Color.Error : Color.Neutral);
                         temperature.AddAttribute(32, "ChildContent", (RenderFragment)(value =>
                         {
                             AddIcon(value, 33, new Icons.Regular.Size24.Temperature(), slot: "start", style: "vertical-align: middle");
@@ -121,7 +121,7 @@ namespace TempTrack.UI.Components
                     {
                         humidity.OpenComponent<FluentLabel>(55);
                         humidity.AddComponentParameter(56, "Typo", Typography.HeroTitle);
-                        humidity.AddComponentParameter(57, "Color", (Color?)(Device.HumidityAlert ? Color.Error : Color.Neutral));
+                        humidity.AddComponentParameter(57, "Color", Device.HumidityAlert ? Color.Error : Color.Neutral);
                         humidity.AddAttribute(58, "ChildContent", (RenderFragment)(value =>
                         {
                             AddIcon(value, 59, new Icons.Regular.Size24.Cloud(), slot: "start", style: "vertical-align: middle");

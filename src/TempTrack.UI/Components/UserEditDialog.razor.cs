@@ -104,20 +104,20 @@ public class UserEditDialog : ComponentBase, IDialogContentComponent<UserInfo>
                     buttons.CloseComponent();
 
                     buttons.OpenComponent<FluentButton>(49);
-                    buttons.AddComponentParameter(50, "Appearance", (Appearance?)Appearance.Neutral);
+                    buttons.AddComponentParameter(50, "Appearance", Appearance.Neutral);
                     // Type Button keeps Cancel from submitting the form, so it closes the dialog
                     // without calling Save.
-                    buttons.AddComponentParameter(51, "Type", (ButtonType?)ButtonType.Button);
+                    buttons.AddComponentParameter(51, "Type", ButtonType.Button);
                     buttons.AddComponentParameter(52, "OnClick",
                         EventCallback.Factory.Create<MouseEventArgs>(this, () => Dialog.CancelAsync()));
                     buttons.AddAttribute(53, "ChildContent", (RenderFragment)(text => text.AddMarkupContent(54, "Otkaži")));
                     buttons.CloseComponent();
 
                     buttons.OpenComponent<FluentButton>(56);
-                    buttons.AddComponentParameter(57, "Appearance", (Appearance?)Appearance.Accent);
+                    buttons.AddComponentParameter(57, "Appearance", Appearance.Accent);
                     // Submit triggers the form's OnValidSubmit, which runs Save only when
                     // validation passes.
-                    buttons.AddComponentParameter(58, "Type", (ButtonType?)ButtonType.Submit);
+                    buttons.AddComponentParameter(58, "Type", ButtonType.Submit);
                     buttons.AddAttribute(59, "ChildContent", (RenderFragment)(text => text.AddMarkupContent(60, "Sačuvaj")));
                     buttons.CloseComponent();
                 }));

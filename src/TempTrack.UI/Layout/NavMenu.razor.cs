@@ -29,7 +29,7 @@ public class NavMenu : ComponentBase
         __builder.AddAttribute(5, "class", "navmenu-icon");
         __builder.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentIcon<Navigation>>(6);
         __builder.AddComponentParameter(7, "Value", new Navigation());
-        __builder.AddComponentParameter(8, "Color", (Color?)Color.Fill);
+        __builder.AddComponentParameter(8, "Color", Color.Fill);
         __builder.CloseComponent();
         __builder.CloseElement();
         __builder.AddMarkupContent(9, "\r\n    ");
@@ -52,7 +52,7 @@ public class NavMenu : ComponentBase
             // NavLinkMatch.All keeps the root link from being highlighted on every page, since
             // every path starts with "/".
             __builder2.AddComponentParameter(24, "Match", Microsoft.AspNetCore.Components.Routing.NavLinkMatch.All);
-            __builder2.AddComponentParameter(25, "Icon", (Microsoft.FluentUI.AspNetCore.Components.Icon)new Board());
+            __builder2.AddComponentParameter(25, "Icon", new Board());
             __builder2.AddComponentParameter(26, "IconColor", Microsoft.FluentUI.AspNetCore.Components.Color.Accent);
             __builder2.AddAttribute(27, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                 __builder3.AddContent(28, "Kontrolna tabla");
@@ -69,10 +69,10 @@ public class NavMenu : ComponentBase
             __builder2.AddAttribute(32, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<AuthenticationState>)((context) => (__builder3) => {
                 __builder3.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentNavGroup>(33);
                 __builder3.AddComponentParameter(34, "Title", "Administracija");
-                __builder3.AddComponentParameter(35, "Icon", (Microsoft.FluentUI.AspNetCore.Components.Icon)new BinderTriangle());
+                __builder3.AddComponentParameter(35, "Icon", new BinderTriangle());
                 __builder3.AddAttribute(36, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
                     __builder4.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentNavLink>(37);
-                    __builder4.AddComponentParameter(38, "Icon", (Microsoft.FluentUI.AspNetCore.Components.Icon)new Bluetooth());
+                    __builder4.AddComponentParameter(38, "Icon", new Bluetooth());
                     __builder4.AddComponentParameter(39, "Tooltip", "Senzori");
                     __builder4.AddComponentParameter(40, "Href", "/devices");
                     __builder4.AddAttribute(41, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
@@ -82,7 +82,7 @@ public class NavMenu : ComponentBase
                     __builder4.CloseComponent();
                     __builder4.AddMarkupContent(43, "\r\n                    ");
                     __builder4.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentNavLink>(44);
-                    __builder4.AddComponentParameter(45, "Icon", (Microsoft.FluentUI.AspNetCore.Components.Icon)new PersonAccounts());
+                    __builder4.AddComponentParameter(45, "Icon", new PersonAccounts());
                     __builder4.AddComponentParameter(46, "Tooltip", "Korisnici");
                     __builder4.AddComponentParameter(47, "Href", "/users");
                     __builder4.AddAttribute(48, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
@@ -103,7 +103,7 @@ public class NavMenu : ComponentBase
             __builder2.AddComponentParameter(52, "Roles", "ResponsibleUser");
             __builder2.AddAttribute(53, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<AuthenticationState>)((context) => (__builder3) => {
                 __builder3.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentNavLink>(54);
-                __builder3.AddComponentParameter(55, "Icon", (Microsoft.FluentUI.AspNetCore.Components.Icon)new Alert());
+                __builder3.AddComponentParameter(55, "Icon", new Alert());
                 __builder3.AddComponentParameter(56, "Tooltip", "Alarmi");
                 __builder3.AddComponentParameter(57, "Href", "/alerts");
                 __builder3.AddAttribute(58, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
@@ -119,10 +119,10 @@ public class NavMenu : ComponentBase
             // report links.
             __builder2.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentNavGroup>(61);
             __builder2.AddComponentParameter(62, "Title", "Izveštaji");
-            __builder2.AddComponentParameter(63, "Icon", (Microsoft.FluentUI.AspNetCore.Components.Icon)new ChartMultiple());
+            __builder2.AddComponentParameter(63, "Icon", new ChartMultiple());
             __builder2.AddAttribute(64, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                 __builder3.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentNavLink>(65);
-                __builder3.AddComponentParameter(66, "Icon", (Microsoft.FluentUI.AspNetCore.Components.Icon)new Clock());
+                __builder3.AddComponentParameter(66, "Icon", new Clock());
                 __builder3.AddComponentParameter(67, "Tooltip", "Temperature po satima");
                 __builder3.AddComponentParameter(68, "Href", "/reports/hourly-report");
                 __builder3.AddAttribute(69, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
@@ -132,7 +132,7 @@ public class NavMenu : ComponentBase
                 __builder3.CloseComponent();
                 __builder3.AddMarkupContent(71, "\r\n                ");
                 __builder3.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentNavLink>(72);
-                __builder3.AddComponentParameter(73, "Icon", (Microsoft.FluentUI.AspNetCore.Components.Icon)new Temperature());
+                __builder3.AddComponentParameter(73, "Icon", new Temperature());
                 __builder3.AddComponentParameter(74, "Tooltip", "Minimalne i maksimalne temperature i vlažnost");
                 __builder3.AddComponentParameter(75, "Href", "/reports/min-max");
                 __builder3.AddAttribute(76, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
@@ -142,7 +142,7 @@ public class NavMenu : ComponentBase
                 __builder3.CloseComponent();
                 __builder3.AddMarkupContent(78, "\r\n                ");
                 __builder3.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentNavLink>(79);
-                __builder3.AddComponentParameter(80, "Icon", (Microsoft.FluentUI.AspNetCore.Components.Icon)new ArrowTrending());
+                __builder3.AddComponentParameter(80, "Icon", new ArrowTrending());
                 __builder3.AddComponentParameter(81, "Tooltip", "Prekoračenja temperature i vlažnost");
                 __builder3.AddComponentParameter(82, "Href", "/reports/overflow");
                 __builder3.AddAttribute(83, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {

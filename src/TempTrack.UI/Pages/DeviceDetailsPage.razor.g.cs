@@ -80,10 +80,10 @@ namespace TempTrack.UI.Pages
                 __builder.AddComponentParameter(16, "Style", "margin-top: 16px");
                 __builder.AddAttribute(17, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
                     __builder2.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentGridItem>(18);
-                    __builder2.AddComponentParameter(19, "sm", (int?)12);
-                    __builder2.AddComponentParameter(20, "md", (int?)4);
-                    __builder2.AddComponentParameter(21, "lg", (int?)2);
-                    __builder2.AddComponentParameter(22, "HiddenWhen", (Microsoft.FluentUI.AspNetCore.Components.GridItemHidden?)Microsoft.FluentUI.AspNetCore.Components.GridItemHidden.SmAndDown);
+                    __builder2.AddComponentParameter(19, "sm", 12);
+                    __builder2.AddComponentParameter(20, "md", 4);
+                    __builder2.AddComponentParameter(21, "lg", 2);
+                    __builder2.AddComponentParameter(22, "HiddenWhen", Microsoft.FluentUI.AspNetCore.Components.GridItemHidden.SmAndDown);
                     __builder2.AddAttribute(23, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                         __builder3.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentCard>(24);
                         __builder3.AddComponentParameter(25, "Height", "240");
@@ -102,9 +102,9 @@ namespace TempTrack.UI.Pages
                     __builder2.CloseComponent();
                     __builder2.AddMarkupContent(32, "\r\n        ");
                     __builder2.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentGridItem>(33);
-                    __builder2.AddComponentParameter(34, "sm", (int?)12);
-                    __builder2.AddComponentParameter(35, "md", (int?)8);
-                    __builder2.AddComponentParameter(36, "lg", (int?)10);
+                    __builder2.AddComponentParameter(34, "sm", 12);
+                    __builder2.AddComponentParameter(35, "md", 8);
+                    __builder2.AddComponentParameter(36, "lg", 10);
                     __builder2.AddComponentParameter(37, "Style", "width: 100%");
                     __builder2.AddAttribute(38, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                         __builder3.OpenComponent<TempTrack.UI.Components.TempTrackDeviceCard>(39);
@@ -115,15 +115,15 @@ namespace TempTrack.UI.Pages
                     __builder2.CloseComponent();
                     __builder2.AddMarkupContent(41, "\r\n        ");
                     __builder2.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentGridItem>(42);
-                    __builder2.AddComponentParameter(43, "md", (int?)12);
+                    __builder2.AddComponentParameter(43, "md", 12);
                     __builder2.AddAttribute(44, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                         __builder3.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentGrid>(45);
                         __builder3.AddComponentParameter(46, "Justify", Microsoft.FluentUI.AspNetCore.Components.JustifyContent.Center);
                         __builder3.AddAttribute(47, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
                             __builder4.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentGridItem>(48);
-                            __builder4.AddComponentParameter(49, "md", (int?)6);
-                            __builder4.AddComponentParameter(50, "lg", (int?)3);
-                            __builder4.AddComponentParameter(51, "sm", (int?)12);
+                            __builder4.AddComponentParameter(49, "md", 6);
+                            __builder4.AddComponentParameter(50, "lg", 3);
+                            __builder4.AddComponentParameter(51, "sm", 12);
                             __builder4.AddAttribute(52, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
                                 __builder5.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentCard>(53);
                                 __builder5.AddAttribute(54, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
@@ -141,7 +141,7 @@ namespace TempTrack.UI.Pages
                                     }
                                     __builder6.OpenComponent<ApexCharts.ApexChart<DeviceDetailsPage.ChartData>>(61);
                                     __builder6.AddComponentParameter(62, "Title", "Temperatura");
-                                    __builder6.AddComponentParameter(63, "XAxisType", (ApexCharts.XAxisType?)ApexCharts.XAxisType.Datetime);
+                                    __builder6.AddComponentParameter(63, "XAxisType", ApexCharts.XAxisType.Datetime);
                                     __builder6.AddComponentParameter(64, "Options", _chartOptions[0]);
                                     __builder6.AddComponentParameter(65, "OnRendered", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => _chartsReady[0] = true));
                                     __builder6.AddAttribute(66, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder7) => {
@@ -150,7 +150,7 @@ namespace TempTrack.UI.Pages
                                         __builder7.AddComponentParameter(69, "SeriesType", ApexCharts.SeriesType.Bubble);
                                         __builder7.AddComponentParameter(70, "XValue", (System.Func<DeviceDetailsPage.ChartData, System.Object>)((DeviceDetailsPage.ChartData data) => data.Timestamp));
                                         __builder7.AddComponentParameter(71, "YValue", (System.Func<DeviceDetailsPage.ChartData, System.Decimal?>)((DeviceDetailsPage.ChartData data) => data.Value));
-                                        __builder7.AddComponentParameter(72, "Items", (IEnumerable<DeviceDetailsPage.ChartData>)DailyTemperatures);
+                                        __builder7.AddComponentParameter(72, "Items", DailyTemperatures);
                                         __builder7.CloseComponent();
                                     }
                                     ));
@@ -167,9 +167,9 @@ namespace TempTrack.UI.Pages
                             __builder4.CloseComponent();
                             __builder4.AddMarkupContent(74, "\r\n                ");
                             __builder4.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentGridItem>(75);
-                            __builder4.AddComponentParameter(76, "md", (int?)6);
-                            __builder4.AddComponentParameter(77, "lg", (int?)3);
-                            __builder4.AddComponentParameter(78, "sm", (int?)12);
+                            __builder4.AddComponentParameter(76, "md", 6);
+                            __builder4.AddComponentParameter(77, "lg", 3);
+                            __builder4.AddComponentParameter(78, "sm", 12);
                             __builder4.AddAttribute(79, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
                                 __builder5.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentCard>(80);
                                 __builder5.AddAttribute(81, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
@@ -187,7 +187,7 @@ namespace TempTrack.UI.Pages
                                     }
                                     __builder6.OpenComponent<ApexCharts.ApexChart<DeviceDetailsPage.ChartData>>(88);
                                     __builder6.AddComponentParameter(89, "Title", "Vlažnost vazduha");
-                                    __builder6.AddComponentParameter(90, "XAxisType", (ApexCharts.XAxisType?)ApexCharts.XAxisType.Datetime);
+                                    __builder6.AddComponentParameter(90, "XAxisType", ApexCharts.XAxisType.Datetime);
                                     __builder6.AddComponentParameter(91, "Options", _chartOptions[1]);
                                     __builder6.AddComponentParameter(92, "OnRendered", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => _chartsReady[1] = true));
                                     __builder6.AddAttribute(93, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder7) => {
@@ -196,7 +196,7 @@ namespace TempTrack.UI.Pages
                                         __builder7.AddComponentParameter(96, "SeriesType", ApexCharts.SeriesType.Bubble);
                                         __builder7.AddComponentParameter(97, "XValue", (System.Func<DeviceDetailsPage.ChartData, System.Object>)((DeviceDetailsPage.ChartData data) => data.Timestamp));
                                         __builder7.AddComponentParameter(98, "YValue", (System.Func<DeviceDetailsPage.ChartData, System.Decimal?>)((DeviceDetailsPage.ChartData data) => data.Value));
-                                        __builder7.AddComponentParameter(99, "Items", (IEnumerable<DeviceDetailsPage.ChartData>)DailyHumidity);
+                                        __builder7.AddComponentParameter(99, "Items", DailyHumidity);
                                         __builder7.CloseComponent();
                                     }
                                     ));
@@ -213,9 +213,9 @@ namespace TempTrack.UI.Pages
                             __builder4.CloseComponent();
                             __builder4.AddMarkupContent(101, "\r\n                ");
                             __builder4.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentGridItem>(102);
-                            __builder4.AddComponentParameter(103, "md", (int?)6);
-                            __builder4.AddComponentParameter(104, "lg", (int?)3);
-                            __builder4.AddComponentParameter(105, "sm", (int?)12);
+                            __builder4.AddComponentParameter(103, "md", 6);
+                            __builder4.AddComponentParameter(104, "lg", 3);
+                            __builder4.AddComponentParameter(105, "sm", 12);
                             __builder4.AddAttribute(106, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
                                 __builder5.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentCard>(107);
                                 __builder5.AddAttribute(108, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
@@ -233,12 +233,12 @@ namespace TempTrack.UI.Pages
                                     }
                                     __builder6.OpenComponent<ApexCharts.ApexChart<DeviceDetailsPage.MinMaxChartData>>(115);
                                     __builder6.AddComponentParameter(116, "Title", "Min - Max temperatura");
-                                    __builder6.AddComponentParameter(117, "XAxisType", (ApexCharts.XAxisType?)ApexCharts.XAxisType.Category);
+                                    __builder6.AddComponentParameter(117, "XAxisType", ApexCharts.XAxisType.Category);
                                     __builder6.AddComponentParameter(118, "OnRendered", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => _chartsReady[2] = true));
                                     __builder6.AddComponentParameter(119, "Options", _minMaxChartOptions[0]);
                                     __builder6.AddAttribute(120, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder7) => {
                                         __builder7.OpenComponent<ApexCharts.ApexRangeSeries<DeviceDetailsPage.MinMaxChartData>>(121);
-                                        __builder7.AddComponentParameter(122, "Items", (IEnumerable<DeviceDetailsPage.MinMaxChartData>)MinMaxTemperatures);
+                                        __builder7.AddComponentParameter(122, "Items", MinMaxTemperatures);
                                         __builder7.AddComponentParameter(123, "XValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Object>)((DeviceDetailsPage.MinMaxChartData data) => data.Day));
                                         __builder7.AddComponentParameter(124, "YMinValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Decimal>)((DeviceDetailsPage.MinMaxChartData data) => data.Min));
                                         __builder7.AddComponentParameter(125, "YMaxValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Decimal>)((DeviceDetailsPage.MinMaxChartData data) => data.Max));
@@ -258,9 +258,9 @@ namespace TempTrack.UI.Pages
                             __builder4.CloseComponent();
                             __builder4.AddMarkupContent(127, "\r\n                ");
                             __builder4.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentGridItem>(128);
-                            __builder4.AddComponentParameter(129, "md", (int?)6);
-                            __builder4.AddComponentParameter(130, "lg", (int?)3);
-                            __builder4.AddComponentParameter(131, "sm", (int?)12);
+                            __builder4.AddComponentParameter(129, "md", 6);
+                            __builder4.AddComponentParameter(130, "lg", 3);
+                            __builder4.AddComponentParameter(131, "sm", 12);
                             __builder4.AddAttribute(132, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
                                 __builder5.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentCard>(133);
                                 __builder5.AddAttribute(134, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
@@ -278,12 +278,12 @@ namespace TempTrack.UI.Pages
                                     }
                                     __builder6.OpenComponent<ApexCharts.ApexChart<DeviceDetailsPage.MinMaxChartData>>(141);
                                     __builder6.AddComponentParameter(142, "Title", "Min - Max vlažnost");
-                                    __builder6.AddComponentParameter(143, "XAxisType", (ApexCharts.XAxisType?)ApexCharts.XAxisType.Category);
+                                    __builder6.AddComponentParameter(143, "XAxisType", ApexCharts.XAxisType.Category);
                                     __builder6.AddComponentParameter(144, "OnRendered", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => _chartsReady[3] = true));
                                     __builder6.AddComponentParameter(145, "Options", _minMaxChartOptions[1]);
                                     __builder6.AddAttribute(146, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder7) => {
                                         __builder7.OpenComponent<ApexCharts.ApexRangeSeries<DeviceDetailsPage.MinMaxChartData>>(147);
-                                        __builder7.AddComponentParameter(148, "Items", (IEnumerable<DeviceDetailsPage.MinMaxChartData>)MinMaxHumidity);
+                                        __builder7.AddComponentParameter(148, "Items", MinMaxHumidity);
                                         __builder7.AddComponentParameter(149, "XValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Object>)((DeviceDetailsPage.MinMaxChartData data) => data.Day));
                                         __builder7.AddComponentParameter(150, "YMinValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Decimal>)((DeviceDetailsPage.MinMaxChartData data) => data.Min));
                                         __builder7.AddComponentParameter(151, "YMaxValue", (System.Func<DeviceDetailsPage.MinMaxChartData, System.Decimal>)((DeviceDetailsPage.MinMaxChartData data) => data.Max));
@@ -309,8 +309,8 @@ namespace TempTrack.UI.Pages
                     __builder2.CloseComponent();
                     __builder2.AddMarkupContent(153, "\r\n        ");
                     __builder2.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentGridItem>(154);
-                    __builder2.AddComponentParameter(155, "md", (int?)12);
-                    __builder2.AddComponentParameter(156, "HiddenWhen", (Microsoft.FluentUI.AspNetCore.Components.GridItemHidden?)Microsoft.FluentUI.AspNetCore.Components.GridItemHidden.SmAndDown);
+                    __builder2.AddComponentParameter(155, "md", 12);
+                    __builder2.AddComponentParameter(156, "HiddenWhen", Microsoft.FluentUI.AspNetCore.Components.GridItemHidden.SmAndDown);
                     __builder2.AddAttribute(157, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                         __builder3.OpenComponent<Microsoft.FluentUI.AspNetCore.Components.FluentCard>(158);
                         __builder3.AddAttribute(159, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {

@@ -155,7 +155,7 @@ public class DevicesPage : ComponentBase
         grid.AddAttribute(15, "ChildContent", (RenderFragment<DeviceInfo>)(device => cell =>
         {
             cell.OpenComponent<FluentButton>(0);
-            cell.AddComponentParameter(1, "IconStart", (Icon)new Icons.Regular.Size20.Edit());
+            cell.AddComponentParameter(1, "IconStart", new Icons.Regular.Size20.Edit());
             cell.AddComponentParameter(2, "Appearance", Appearance.Stealth);
             cell.AddComponentParameter(3, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OpenDetails(device)));
             cell.CloseComponent();

@@ -53,7 +53,7 @@ public class Home : ComponentBase, IAsyncDisposable
             builder.AddComponentParameter(4, "Orientation", Orientation.Vertical);
             builder.AddComponentParameter(5, "VerticalAlignment", VerticalAlignment.Center);
             builder.AddComponentParameter(6, "HorizontalAlignment", HorizontalAlignment.Center);
-            builder.AddComponentParameter(7, "VerticalGap", (int?)48);
+            builder.AddComponentParameter(7, "VerticalGap", 48);
             builder.AddComponentParameter(8, "Style", "height: 100%");
             builder.AddAttribute(9, "ChildContent", (RenderFragment)(empty =>
             {
@@ -69,7 +69,7 @@ public class Home : ComponentBase, IAsyncDisposable
 
         builder.OpenComponent<FluentStack>(15);
         builder.AddComponentParameter(16, "Wrap", true);
-        builder.AddComponentParameter(17, "HorizontalGap", (int?)10);
+        builder.AddComponentParameter(17, "HorizontalGap", 10);
         builder.AddAttribute(18, "ChildContent", (RenderFragment)(list =>
         {
             foreach (var card in _cards)

@@ -55,7 +55,7 @@ public class LoginPage : ComponentBase
 
                 form.OpenComponent<FluentStack>(10);
                 form.AddComponentParameter(11, "Orientation", Orientation.Vertical);
-                form.AddComponentParameter(12, "VerticalGap", (int?)10);
+                form.AddComponentParameter(12, "VerticalGap", 10);
                 form.AddComponentParameter(13, "Width", "320px");
                 form.AddAttribute(14, "ChildContent", (RenderFragment)(stack =>
                 {
@@ -68,7 +68,7 @@ public class LoginPage : ComponentBase
                         if (_message != null)
                         {
                             messageRow.OpenComponent<FluentMessageBar>(18);
-                            messageRow.AddComponentParameter(19, "Intent", (MessageIntent?)_intent);
+                            messageRow.AddComponentParameter(19, "Intent", _intent);
                             // The user cannot close the bar. It changes only when _message is
                             // reassigned, either by a login attempt or by a new Reason.
                             messageRow.AddComponentParameter(20, "AllowDismiss", false);
@@ -84,7 +84,7 @@ public class LoginPage : ComponentBase
                     {
                         headerRow.OpenComponent<FluentLabel>(26);
                         headerRow.AddComponentParameter(27, "Typo", Typography.H3);
-                        headerRow.AddComponentParameter(28, "Alignment", (HorizontalAlignment?)HorizontalAlignment.Center);
+                        headerRow.AddComponentParameter(28, "Alignment", HorizontalAlignment.Center);
                         headerRow.AddAttribute(29, "ChildContent", (RenderFragment)(label => label.AddContent(30, "Prijava na sistem")));
                         headerRow.CloseComponent();
                     }));
@@ -103,8 +103,8 @@ public class LoginPage : ComponentBase
                         emailRow.CloseComponent();
 
                         emailRow.OpenComponent<FluentTextField>(39);
-                        emailRow.AddComponentParameter(40, "InputMode", (InputMode?)InputMode.Email);
-                        emailRow.AddComponentParameter(41, "TextFieldType", (TextFieldType?)TextFieldType.Email);
+                        emailRow.AddComponentParameter(40, "InputMode", InputMode.Email);
+                        emailRow.AddComponentParameter(41, "TextFieldType", TextFieldType.Email);
                         emailRow.AddComponentParameter(42, "Style", "width: 100%");
                         emailRow.AddComponentParameter(43, "Placeholder", "user@mail.example");
                         emailRow.AddComponentParameter(44, "Value", _loginModel.Email);
@@ -131,7 +131,7 @@ public class LoginPage : ComponentBase
                         passwordRow.CloseComponent();
 
                         passwordRow.OpenComponent<FluentTextField>(55);
-                        passwordRow.AddComponentParameter(56, "TextFieldType", (TextFieldType?)TextFieldType.Password);
+                        passwordRow.AddComponentParameter(56, "TextFieldType", TextFieldType.Password);
                         passwordRow.AddComponentParameter(57, "Placeholder", "****");
                         passwordRow.AddComponentParameter(58, "Style", "width: 100%");
                         // Password uses the same three-part binding as Email. All three parameters
@@ -150,7 +150,7 @@ public class LoginPage : ComponentBase
                     stack.AddAttribute(65, "ChildContent", (RenderFragment)(actionRow =>
                     {
                         actionRow.OpenComponent<FluentAnchor>(66);
-                        actionRow.AddComponentParameter(67, "Appearance", (Appearance?)Appearance.Hypertext);
+                        actionRow.AddComponentParameter(67, "Appearance", Appearance.Hypertext);
                         actionRow.AddComponentParameter(68, "Href", "/account/forgotten-password");
                         actionRow.AddAttribute(69, "ChildContent", (RenderFragment)(link => link.AddContent(70, "Zaboravili ste lozinku?")));
                         actionRow.CloseComponent();
@@ -159,14 +159,14 @@ public class LoginPage : ComponentBase
                         actionRow.CloseComponent();
 
                         actionRow.OpenComponent<FluentAnchor>(72);
-                        actionRow.AddComponentParameter(73, "Appearance", (Appearance?)Appearance.Neutral);
+                        actionRow.AddComponentParameter(73, "Appearance", Appearance.Neutral);
                         actionRow.AddComponentParameter(74, "Href", "/account/register");
                         actionRow.AddAttribute(75, "ChildContent", (RenderFragment)(link => link.AddContent(76, "Kreiraj nalog")));
                         actionRow.CloseComponent();
 
                         actionRow.OpenComponent<FluentButton>(77);
-                        actionRow.AddComponentParameter(78, "Appearance", (Appearance?)Appearance.Accent);
-                        actionRow.AddComponentParameter(79, "Type", (ButtonType?)ButtonType.Submit);
+                        actionRow.AddComponentParameter(78, "Appearance", Appearance.Accent);
+                        actionRow.AddComponentParameter(79, "Type", ButtonType.Submit);
                         actionRow.AddAttribute(80, "ChildContent", (RenderFragment)(button => button.AddContent(81, "Prijavi se")));
                         actionRow.CloseComponent();
                     }));

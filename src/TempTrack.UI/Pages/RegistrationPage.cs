@@ -66,7 +66,7 @@ public class RegistrationPage : ComponentBase
 
         builder.OpenComponent<FluentStack>(1);
         builder.AddComponentParameter(2, "Orientation", Orientation.Vertical);
-        builder.AddComponentParameter(3, "VerticalGap", (int?)10);
+        builder.AddComponentParameter(3, "VerticalGap", 10);
         builder.AddComponentParameter(4, "Width", "320px");
         builder.AddAttribute(5, "ChildContent", (RenderFragment)RenderFields);
         builder.CloseComponent();
@@ -86,7 +86,7 @@ public class RegistrationPage : ComponentBase
             if (_message != null)
             {
                 messageArea.OpenComponent<FluentMessageBar>(0);
-                messageArea.AddComponentParameter(1, "Intent", (MessageIntent?)_intent);
+                messageArea.AddComponentParameter(1, "Intent", _intent);
                 messageArea.AddComponentParameter(2, "AllowDismiss", false);
                 messageArea.AddAttribute(3, "ChildContent", (RenderFragment)(content => content.AddContent(0, _message)));
                 messageArea.CloseComponent();
@@ -100,7 +100,7 @@ public class RegistrationPage : ComponentBase
         {
             heading.OpenComponent<FluentLabel>(0);
             heading.AddComponentParameter(1, "Typo", Typography.H3);
-            heading.AddComponentParameter(2, "Alignment", (HorizontalAlignment?)HorizontalAlignment.Center);
+            heading.AddComponentParameter(2, "Alignment", HorizontalAlignment.Center);
             heading.AddAttribute(3, "ChildContent", (RenderFragment)(label => label.AddContent(0, "Registracija naloga")));
             heading.CloseComponent();
         }));
@@ -140,7 +140,7 @@ public class RegistrationPage : ComponentBase
         builder.AddAttribute(14, "ChildContent", (RenderFragment)(actions =>
         {
             actions.OpenComponent<FluentAnchor>(0);
-            actions.AddComponentParameter(1, "Appearance", (Appearance?)Appearance.Neutral);
+            actions.AddComponentParameter(1, "Appearance", Appearance.Neutral);
             actions.AddComponentParameter(2, "Href", "/account/login");
             actions.AddAttribute(3, "ChildContent", (RenderFragment)(link => link.AddContent(0, "Prijava")));
             actions.CloseComponent();
@@ -149,8 +149,8 @@ public class RegistrationPage : ComponentBase
             actions.CloseComponent();
 
             actions.OpenComponent<FluentButton>(5);
-            actions.AddComponentParameter(6, "Appearance", (Appearance?)Appearance.Accent);
-            actions.AddComponentParameter(7, "Type", (ButtonType?)ButtonType.Submit);
+            actions.AddComponentParameter(6, "Appearance", Appearance.Accent);
+            actions.AddComponentParameter(7, "Type", ButtonType.Submit);
             actions.AddAttribute(8, "ChildContent", (RenderFragment)(text => text.AddContent(0, "Kreiraj nalog")));
             actions.CloseComponent();
         }));

@@ -47,7 +47,7 @@ public partial class HourlyReport
 
                     __builder4.OpenComponent<FluentSelect<DeviceInfo>>(18);
                     __builder4.AddComponentParameter(19, "Label", "Senzor: ");
-                    __builder4.AddComponentParameter(20, "Appearance", (Appearance?)Appearance.Outline);
+                    __builder4.AddComponentParameter(20, "Appearance", Appearance.Outline);
                     // Items are DeviceInfo objects while Value is a string. OptionValue maps each
                     // item to its DevEUI, so SelectedDevice and the list compare by DevEUI.
                     __builder4.AddComponentParameter(21, "Items", _devices);
@@ -64,7 +64,7 @@ public partial class HourlyReport
                 __builder3.AddMarkupContent(27, "\r\n        ");
 
                 __builder3.OpenComponent<FluentButton>(28);
-                __builder3.AddComponentParameter(29, "Appearance", (Appearance?)Appearance.Outline);
+                __builder3.AddComponentParameter(29, "Appearance", Appearance.Outline);
                 __builder3.AddComponentParameter(30, "IconStart", new Icons.Regular.Size20.DocumentPdf().WithColor(Color.Error));
                 // Print ignores clicks while a PDF is being generated, and Loading shows a spinner
                 // during that time.
@@ -94,7 +94,7 @@ public partial class HourlyReport
             __builder2.AddComponentParameter(40, "Items", _dataSource.AsQueryable());
             __builder2.AddComponentParameter(41, "ResizableColumns", true);
             // A sticky header keeps the column titles visible while the card scrolls.
-            __builder2.AddComponentParameter(42, "GenerateHeader", (GenerateHeaderOption?)GenerateHeaderOption.Sticky);
+            __builder2.AddComponentParameter(42, "GenerateHeader", GenerateHeaderOption.Sticky);
             // The four track sizes match the four columns below: a fixed 120px hour column and
             // three equal temperature columns.
             __builder2.AddComponentParameter(43, "GridTemplateColumns", "120px 1fr 1fr 1fr");
