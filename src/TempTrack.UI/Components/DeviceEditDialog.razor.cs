@@ -340,8 +340,7 @@ namespace TempTrack.UI.Components
         // Load device models when component initializes
         protected override async Task OnInitializedAsync()
         {
-            IEnumerable<DeviceModel> deviceModels = await ApiClient.GetDeviceModels();
-            List<DeviceModel> list = deviceModels.ToList();
+            List<DeviceModel> list = (await ApiClient.GetDeviceModels()).ToList();
 
             // The placeholder is inserted at index 0 so that it is listed first. This only happens
             // after the list is copied, so the collection returned by the API is not modified.

@@ -51,9 +51,7 @@ internal class ApiClient
         response.EnsureSuccessStatusCode();
 
         var result = (await response.Content.ReadFromJsonAsync<JsonNode>())!;
-        var calibration = result["calibration"]!.GetValue<decimal>();
-
-        return calibration;
+        return result["calibration"]!.GetValue<decimal>();
     }
     
     /// <summary>
@@ -96,9 +94,7 @@ internal class ApiClient
         
         var result = (await response.Content.ReadFromJsonAsync<JsonNode>())!;
         // Throws if the response has no "id" field or it is not a GUID.
-        var id = result["id"]!.GetValue<Guid>();
-
-        return id;
+        return result["id"]!.GetValue<Guid>();
     }
 
     public Task UpdateAlert(Alert alert)
